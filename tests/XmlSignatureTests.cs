@@ -53,11 +53,16 @@ namespace Tests
             Assert.Equal(SignedXml.XmlDsigNamespaceUrl, signature.NamespaceURI);
             Assert.Equal("Signature", signature.LocalName);
 
+            RSA key = DotNetUtilities.ToRSA((RsaPrivateCrtKeyParameters)PrivateKeyFactory.DecryptKey(Password.ToCharArray(), File.ReadAllBytes("test.key")));
+            SignedXml signedXml = new SignedXml(doc);
+            signedXml.LoadXml(signature);
+            signedXml.SafeCanonicalizationMethods.Add(SignedXml.XmlDsigXPathTransformUrl);
+            Assert.True(signedXml.CheckSignature(key));
+
             dodas.RemoveChild(signature);
             byte[] digest = SHA256.Create().ComputeHash(Canonical(dodas));
             Assert.Equal(Convert.ToBase64String(digest), signature["SignedInfo"]["Reference"]["DigestValue"].InnerText);
 
-            RSA key = DotNetUtilities.ToRSA((RsaPrivateCrtKeyParameters)PrivateKeyFactory.DecryptKey(Password.ToCharArray(), File.ReadAllBytes("test.key")));
             byte[] value = Convert.FromBase64String(signature["SignatureValue"].InnerText);
             Assert.True(key.VerifyData(Canonical(signature["SignedInfo"]), value, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
         }

@@ -34,11 +34,12 @@ namespace _obviRo
                     .ContinueWith(t =>
                     {
 
-                        JavascriptResponse response = t.Result;
+                        JavascriptResponse response = t.Status == TaskStatus.RanToCompletion ? t.Result : null;
                         Javascript_Asynchrone rep = new Javascript_Asynchrone();
                         rep.Identifiant = Identifiant;
-                        // A script yielding no value gives a null Résultat.
-                        rep.Résultat = response.Result?.ToString();
+                        // A script yielding no value, or an evaluation that faulted or was cancelled,
+                        // gives a null Résultat.
+                        rep.Résultat = response?.Result?.ToString();
                         Asynchrone?.Invoke(this, rep);
                     }
 
@@ -73,6 +74,11 @@ namespace _obviRo
                             // A null result becomes the string "null", and a failed script returns
                             // its message instead.
                             res = response.Success ? (response.Result ?? "null") : response.Message;
+                        }
+                        else
+                        {
+                            // A faulted evaluation returns its error's message too.
+                            res = t.Exception.GetBaseException().Message;
                         }
                     }, TaskScheduler.Default);
 

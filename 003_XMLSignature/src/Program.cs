@@ -96,8 +96,9 @@ namespace XMLSignature
                         // rather than the full input file.
                         Reference reference = new Reference("");
 
-                        // Adding Trasforms
-                        XmlDsigXPathTransform xpathTransform = CreateXPathTransform("/dodas");
+                        // Adding Trasforms: keeps the first "dodas" and all it holds, both in innerDoc
+                        // and in the output file where that element is nested under the root.
+                        XmlDsigXPathTransform xpathTransform = CreateXPathTransform("ancestor-or-self::dodas[not(preceding::dodas)]");
                         reference.AddTransform(xpathTransform);
                         // The enveloped transform removes the Signature element from the digested
                         // content; without it, appending the signature would change the digest and

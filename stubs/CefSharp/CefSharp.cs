@@ -63,6 +63,8 @@ namespace CefSharp.WinForms
         {
             return Enqueue(() =>
             {
+                // Like Chromium, a closed browser cancels the scripts still waiting to run.
+                if (IsDisposed) throw new TaskCanceledException();
                 deadline.Begin(timeout ?? Timeout.InfiniteTimeSpan, CancellationToken.None);
                 try
                 {
