@@ -96,7 +96,7 @@ namespace XMLSignature
                         // rather than the full input file.
                         Reference reference = new Reference("");
 
-                        // Adding Trasforms: keeps the first "dodas" and all it holds, both in innerDoc
+                        // Adding transforms: keeps the first "dodas" and all it holds, both in innerDoc
                         // and in the output file where that element is nested under the root.
                         XmlDsigXPathTransform xpathTransform = CreateXPathTransform("ancestor-or-self::dodas[not(preceding::dodas)]");
                         reference.AddTransform(xpathTransform);
@@ -114,14 +114,13 @@ namespace XMLSignature
 
                         Console.WriteLine(signedXml.GetXml().OuterXml);
 
-                        // GetXml() returns the Signature element; FirstChild.ParentNode resolves
-                        // back to that same element, so the whole Signature is imported into the
-                        // output document's owner.
-                        XmlNode temp = inputXmlDocument.ImportNode(signedXml.GetXml().FirstChild.ParentNode, true);
+                        // GetXml() returns the Signature element, which is imported whole into the
+                        // output document.
+                        XmlNode signature = inputXmlDocument.ImportNode(signedXml.GetXml(), true);
 
                         // The signature is appended inside the first "dodas" element, matching the
                         // enveloped transform so the verifier strips it before digesting.
-                        inputXmlDocument.DocumentElement.GetElementsByTagName("dodas").Item(0).AppendChild(temp);
+                        inputXmlDocument.DocumentElement.GetElementsByTagName("dodas").Item(0).AppendChild(signature);
 
                         string finalDocument = inputXmlDocument.OuterXml;
                         File.WriteAllText(outputXmlDoc, finalDocument);
