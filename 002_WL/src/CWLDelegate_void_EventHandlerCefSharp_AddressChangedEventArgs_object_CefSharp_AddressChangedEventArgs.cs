@@ -10,8 +10,7 @@ public class CWLDelegate_void_EventHandlerCefSharp_AddressChangedEventArgs_objec
 {
 	public override object GetDelegate()
 	{
-		EventHandler<CefSharp.AddressChangedEventArgs> aReturn = new EventHandler<CefSharp.AddressChangedEventArgs>(fWLDelegate);
-		return aReturn;
+		return new EventHandler<CefSharp.AddressChangedEventArgs>(fWLDelegate);
 	}
 
 	private void fWLDelegate(object pSender, CefSharp.AddressChangedEventArgs pE)

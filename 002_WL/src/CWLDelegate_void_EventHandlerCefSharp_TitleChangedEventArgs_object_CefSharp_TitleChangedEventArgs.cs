@@ -10,8 +10,7 @@ public class CWLDelegate_void_EventHandlerCefSharp_TitleChangedEventArgs_object_
 {
 	public override object GetDelegate()
 	{
-		EventHandler<CefSharp.TitleChangedEventArgs> aReturn = new EventHandler<CefSharp.TitleChangedEventArgs>(fWLDelegate);
-		return aReturn;
+		return new EventHandler<CefSharp.TitleChangedEventArgs>(fWLDelegate);
 	}
 
 	private void fWLDelegate(object pSender, CefSharp.TitleChangedEventArgs pE)

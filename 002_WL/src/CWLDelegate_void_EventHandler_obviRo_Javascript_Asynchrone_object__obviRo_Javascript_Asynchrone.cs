@@ -7,8 +7,7 @@ public class CWLDelegate_void_EventHandler_obviRo_Javascript_Asynchrone_object__
 {
 	public override object GetDelegate()
 	{
-		EventHandler<_obviRo.Javascript_Asynchrone> aReturn = new EventHandler<_obviRo.Javascript_Asynchrone>(fWLDelegate);
-		return aReturn;
+		return new EventHandler<_obviRo.Javascript_Asynchrone>(fWLDelegate);
 	}
 
 	private void fWLDelegate(object pSender, _obviRo.Javascript_Asynchrone pE)
