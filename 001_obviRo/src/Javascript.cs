@@ -29,8 +29,7 @@ namespace _obviRo
         /// </summary>
         public void Sans_Attente(string Script, int Identifiant)
         {
-            IFrame f = Browser.GetMainFrame();
-            f.EvaluateScriptAsync(Script)
+            Browser.GetMainFrame().EvaluateScriptAsync(Script)
                     .ContinueWith(t =>
                     {
 
